@@ -1,0 +1,9 @@
+namespace WIMCreator.Drivers
+{
+    /// <summary>
+    /// Represents base class for all <see cref="Drivers"/>.
+    /// </summary>
+    public class BaseDriver
+    {
+    }
+}

@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Management.Automation;
+using System.Threading;
+using System.Threading.Tasks;
+using WIMCreator.Abstractions;
+using WIMCreator.Models;
+
+namespace WIMCreator.Drivers
+{
+    /// <summary>
+    /// Every public method waits on one shared semaphore, so at most one PowerShell operation on
+    /// this driver runs at a time.
+    /// </summary>
+    public class Windows10Driver : BaseDriver, IMountable<Windows10Model>, IBrowsable, IDeployable<Windows10Model>
+    {
+        #region Private Fields
+
+        private readonly SemaphoreSlim _semaphore;
+
+        #endregion
+
+        #region Public Constructors
+
+        public Windows10Driver()
+        {
+            // Initial count 1 makes the semaphore act as an async lock.
+            _semaphore = new SemaphoreSlim(1);
+        }
+
+        #endregion
+
+        #region Public Methods
+
+        public async Task<string> MountAsync(Windows10Model model, CancellationToken cancellationToken = default)
+        {
+            try
+            {
+                // The wait sits inside try, so a cancelled wait still reaches finally and calls
+                // Release without having acquired.
+                await _semaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
+                var powerShell = PowerShell.Create();
+                powerShell.AddCommand("Set-ExecutionPolicy").AddParameter("ExecutionPolicy", "Unrestricted");
+                powerShell.AddStatement();
+                powerShell.AddCommand("Mount-DiskImage").AddParameter("ImagePath", model.ImagePath);
+                // Mount-DiskImage output is piped into Get-Volume, so the results are the volumes
+                // of the mounted image.
+                powerShell.AddCommand("Get-Volume");
+                var result = await powerShell.InvokeAsync().ConfigureAwait(false);
+                string driveLatter = "";
+                // If several volumes report a letter, the last one wins; if none do, an empty
+                // string is returned.
+                foreach (var item in result)
+                {
+                    if (item != null && item.Members != null && item.Members["DriveLetter"] != null && item.Members["DriveLetter"].Value != null)
+                    {
+                        driveLatter = item.Members["DriveLetter"].Value.ToString();
+                    }
+                }
+                powerShell.Dispose();
+                return driveLatter;
+            }
+            catch (Exception ex)
+            {
+                // Errors come back as the exception text in place of a drive letter, so callers
+                // cannot tell them apart by type.
+                return ex.ToString();
+            }
+            finally
+            {
+                _semaphore.Release();
+            }
+        }
+
+        public async Task<ValueTask> DismountAsync(Windows10Model model, CancellationToken cancellationToken = default)
+        {
+            try
+            {
+                await _semaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
+                var powerShell = PowerShell.Create().AddCommand("Dismount-DiskImage").AddParameter("ImagePath", model.ImagePath);
+                await powerShell.InvokeAsync().ConfigureAwait(false);
+                powerShell.Dispose();
+                // The outer Task always completes normally; a failure travels inside the returned
+                // ValueTask.
+                return ValueTask.CompletedTask;
+            }
+            catch (Exception ex)
+            {
+                return ValueTask.FromException(ex);
+            }
+            finally
+            {
+                _semaphore.Release();
+            }
+        }
+
+        public async Task<string[]> BrowseAsync(string path, CancellationToken cancellationToken = default)
+        {
+            try
+            {
+                await _semaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
+                // Recursive search, so install files in any subfolder of the mounted drive are
+                // found.
+                return System.IO.Directory.GetFiles(path, "*.esd", System.IO.SearchOption.AllDirectories);
+            }
+            catch (Exception ex)
+            {
+                // A failure yields a single-element array holding the exception text, not a path.
+                return new string[] { ex.ToString() };
+            }
+            finally
+            {
+                _semaphore.Release();
+            }
+        }
+
+        public async Task<List<string>> PrepareAsync(string path, CancellationToken cancellationToken = default)
+        {
+            try
+            {
+                await _semaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
+                List<string> images = new List<string>();
+                var powerShell = PowerShell.Create().AddCommand("Dism").AddParameter("-Get-WimInfo", "").AddParameter("-WimFile:", $"\"{path}\"");
+                var result = await powerShell.InvokeAsync().ConfigureAwait(false);
+                foreach (var item in result)
+                {
+                    foreach (string line in item.BaseObject.ToString().Split("\n"))
+                    {
+                        // Matching is on the text of the DISM output lines, so it depends on the
+                        // language DISM prints in.
+                        if (line.Contains("Nom"))
+                        {
+                            // Drops the first six characters of the line and keeps the remainder
+                            // as the edition name.
+                            images.Add(line.Substring(6, line.Length - 6));
+                        }
+                    }
+                }
+                powerShell.Dispose();
+                return images;
+            }
+            catch (Exception ex)
+            {
+                return new List<string>() { ex.ToString() };
+            }
+            finally
+            {
+                _semaphore.Release();
+            }
+        }
+
+        public async Task<ValueTask> DeployAsync(Windows10Model model, string path, List<string> images, CancellationToken cancellationToken = default)
+        {
+            try
+            {
+                await _semaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
+                // Entry i is exported from source index i + 1, so the list must be in the image's
+                // own order, starting at index 1.
+                for (int i = 0; i < images.Count; i++)
+                {
+                    var powerShell = PowerShell.Create();
+                    powerShell.AddCommand("Dism").AddParameter("-Export-Image", "").AddParameter("-SourceImageFile:", $"\"{path}\"");
+                    powerShell.AddParameter("-SourceIndex:", i + 1);
+                    // Each edition name becomes a file name; duplicate names write to the same
+                    // destination file.
+                    powerShell.AddParameter("-DestinationImageFile:", $"\"{model.DestinationPath + "\\" + images[i] + ".wim"}\"");
+                    powerShell.AddParameter("-Compress:", "max").AddParameter("-CheckIntegrity", "");
+                    await powerShell.InvokeAsync().ConfigureAwait(false);
+                    powerShell.Dispose();
+                }
+                return ValueTask.CompletedTask;
+            }
+            catch (Exception ex)
+            {
+                return ValueTask.FromException(ex);
+            }
+            finally
+            {
+                _semaphore.Release();
+            }
+        }
+
+        #endregion
+    }
+}
