@@ -35,11 +35,9 @@ namespace WIMCreator.Drivers
 
         public async Task<string> MountAsync(Windows10Model model, CancellationToken cancellationToken = default)
         {
+            await _semaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
             try
             {
-                // The wait sits inside try, so a cancelled wait still reaches finally and calls
-                // Release without having acquired.
-                await _semaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
                 var powerShell = PowerShell.Create();
                 powerShell.AddCommand("Set-ExecutionPolicy").AddParameter("ExecutionPolicy", "Unrestricted");
                 powerShell.AddStatement();
@@ -75,9 +73,9 @@ namespace WIMCreator.Drivers
 
         public async Task<ValueTask> DismountAsync(Windows10Model model, CancellationToken cancellationToken = default)
         {
+            await _semaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
             try
             {
-                await _semaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
                 var powerShell = PowerShell.Create().AddCommand("Dismount-DiskImage").AddParameter("ImagePath", model.ImagePath);
                 await powerShell.InvokeAsync().ConfigureAwait(false);
                 powerShell.Dispose();
@@ -97,9 +95,9 @@ namespace WIMCreator.Drivers
 
         public async Task<string[]> BrowseAsync(string path, CancellationToken cancellationToken = default)
         {
+            await _semaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
             try
             {
-                await _semaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
                 // Recursive search, so install files in any subfolder of the mounted drive are
                 // found.
                 return System.IO.Directory.GetFiles(path, "*.esd", System.IO.SearchOption.AllDirectories);
@@ -117,9 +115,9 @@ namespace WIMCreator.Drivers
 
         public async Task<List<string>> PrepareAsync(string path, CancellationToken cancellationToken = default)
         {
+            await _semaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
             try
             {
-                await _semaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
                 List<string> images = new List<string>();
                 var powerShell = PowerShell.Create().AddCommand("Dism").AddParameter("-Get-WimInfo", "").AddParameter("-WimFile:", $"\"{path}\"");
                 var result = await powerShell.InvokeAsync().ConfigureAwait(false);
@@ -152,9 +150,9 @@ namespace WIMCreator.Drivers
 
         public async Task<ValueTask> DeployAsync(Windows10Model model, string path, List<string> images, CancellationToken cancellationToken = default)
         {
+            await _semaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
             try
             {
-                await _semaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
                 // Entry i is exported from source index i + 1, so the list must be in the image's
                 // own order, starting at index 1.
                 for (int i = 0; i < images.Count; i++)
