@@ -26,11 +26,9 @@ namespace WIMCreator.Tests
         }
 
         [Fact]
-        public async Task BrowseAsync_AnswersTheErrorTextForAMissingFolder()
+        public async Task BrowseAsync_ThrowsForAMissingFolder()
         {
-            var files = await new Windows10Driver().BrowseAsync(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
-
-            Assert.Contains(nameof(DirectoryNotFoundException), Assert.Single(files));
+            await Assert.ThrowsAsync<DirectoryNotFoundException>(() => new Windows10Driver().BrowseAsync(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())));
         }
     }
 }

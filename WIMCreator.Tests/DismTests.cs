@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
@@ -49,12 +50,20 @@ namespace WIMCreator.Tests
         }
 
         [Fact]
-        public async Task PrepareAsync_AnswersNoNamesForAFileThatIsNoImage()
+        public async Task DeployAsync_FailsForAMissingDestinationFolder()
+        {
+            var model = new Windows10Model { DestinationPath = Path.Combine(_folder, "missing") };
+
+            await Assert.ThrowsAsync<InvalidOperationException>(async () => await await new Windows10Driver().DeployAsync(model, MakeEsd(), Editions));
+        }
+
+        [Fact]
+        public async Task PrepareAsync_ThrowsForAFileThatIsNoImage()
         {
             var file = Path.Combine(_folder, "install.esd");
             File.WriteAllText(file, "no image");
 
-            Assert.Empty(await new Windows10Driver().PrepareAsync(file));
+            await Assert.ThrowsAsync<InvalidOperationException>(() => new Windows10Driver().PrepareAsync(file));
         }
     }
 }

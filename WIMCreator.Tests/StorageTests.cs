@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Threading.Tasks;
 using WIMCreator.Drivers;
@@ -52,13 +53,11 @@ namespace WIMCreator.Tests
         }
 
         [Fact]
-        public async Task MountAsync_AnswersNoFolderForAMissingImage()
+        public async Task MountAsync_ThrowsForAMissingImage()
         {
             var model = new Windows10Model { ImagePath = Path.Combine(Path.GetTempPath(), "missing.iso") };
 
-            var mounted = await new Windows10Driver().MountAsync(model);
-
-            Assert.False(Directory.Exists(mounted), mounted);
+            await Assert.ThrowsAnyAsync<Exception>(() => new Windows10Driver().MountAsync(model));
         }
     }
 }

@@ -38,8 +38,8 @@ namespace WIMCreator.Drivers
             await _semaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
             try
             {
-                var powerShell = PowerShell.Create();
-                powerShell.AddCommand("Set-ExecutionPolicy").AddParameter("ExecutionPolicy", "Unrestricted");
+                using var powerShell = PowerShell.Create();
+                powerShell.AddCommand("Set-ExecutionPolicy").AddParameter("ExecutionPolicy", "Unrestricted").AddParameter("Scope", "Process");
                 powerShell.AddStatement();
                 powerShell.AddCommand("Mount-DiskImage").AddParameter("ImagePath", model.ImagePath);
                 // Mount-DiskImage output is piped into Get-Volume, so the results are the volumes
@@ -59,11 +59,9 @@ namespace WIMCreator.Drivers
                 powerShell.Dispose();
                 return driveLatter;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                // Errors come back as the exception text in place of a drive letter, so callers
-                // cannot tell them apart by type.
-                return ex.ToString();
+                throw;
             }
             finally
             {
@@ -76,7 +74,7 @@ namespace WIMCreator.Drivers
             await _semaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
             try
             {
-                var powerShell = PowerShell.Create().AddCommand("Dismount-DiskImage").AddParameter("ImagePath", model.ImagePath);
+                using var powerShell = PowerShell.Create().AddCommand("Dismount-DiskImage").AddParameter("ImagePath", model.ImagePath);
                 await powerShell.InvokeAsync().ConfigureAwait(false);
                 powerShell.Dispose();
                 // The outer Task always completes normally; a failure travels inside the returned
@@ -102,10 +100,9 @@ namespace WIMCreator.Drivers
                 // found.
                 return System.IO.Directory.GetFiles(path, "*.esd", System.IO.SearchOption.AllDirectories);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                // A failure yields a single-element array holding the exception text, not a path.
-                return new string[] { ex.ToString() };
+                throw;
             }
             finally
             {
@@ -119,8 +116,9 @@ namespace WIMCreator.Drivers
             try
             {
                 List<string> images = new List<string>();
-                var powerShell = PowerShell.Create().AddCommand("Dism").AddParameter("-Get-WimInfo", "").AddParameter("-WimFile:", $"\"{path}\"");
+                using var powerShell = PowerShell.Create().AddCommand("Dism").AddParameter("-Get-WimInfo", "").AddParameter("-WimFile:", $"\"{path}\"");
                 var result = await powerShell.InvokeAsync().ConfigureAwait(false);
+                if (powerShell.HadErrors) throw new InvalidOperationException($"Dism cannot read {path}");
                 foreach (var item in result)
                 {
                     foreach (string line in item.BaseObject.ToString().Split("\n"))
@@ -138,9 +136,9 @@ namespace WIMCreator.Drivers
                 powerShell.Dispose();
                 return images;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return new List<string>() { ex.ToString() };
+                throw;
             }
             finally
             {
@@ -157,7 +155,7 @@ namespace WIMCreator.Drivers
                 // own order, starting at index 1.
                 for (int i = 0; i < images.Count; i++)
                 {
-                    var powerShell = PowerShell.Create();
+                    using var powerShell = PowerShell.Create();
                     powerShell.AddCommand("Dism").AddParameter("-Export-Image", "").AddParameter("-SourceImageFile:", $"\"{path}\"");
                     powerShell.AddParameter("-SourceIndex:", i + 1);
                     // Each edition name becomes a file name; duplicate names write to the same
@@ -165,6 +163,7 @@ namespace WIMCreator.Drivers
                     powerShell.AddParameter("-DestinationImageFile:", $"\"{model.DestinationPath + "\\" + images[i] + ".wim"}\"");
                     powerShell.AddParameter("-Compress:", "max").AddParameter("-CheckIntegrity", "");
                     await powerShell.InvokeAsync().ConfigureAwait(false);
+                    if (powerShell.HadErrors) throw new InvalidOperationException($"Dism cannot export {images[i]}");
                     powerShell.Dispose();
                 }
                 return ValueTask.CompletedTask;
