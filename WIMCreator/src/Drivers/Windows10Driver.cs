@@ -46,18 +46,18 @@ namespace WIMCreator.Drivers
                 // of the mounted image.
                 powerShell.AddCommand("Get-Volume");
                 var result = await powerShell.InvokeAsync().ConfigureAwait(false);
-                string driveLatter = "";
+                string driveLetter = "";
                 // If several volumes report a letter, the last one wins; if none do, an empty
                 // string is returned.
                 foreach (var item in result)
                 {
                     if (item != null && item.Members != null && item.Members["DriveLetter"] != null && item.Members["DriveLetter"].Value != null)
                     {
-                        driveLatter = item.Members["DriveLetter"].Value.ToString();
+                        driveLetter = item.Members["DriveLetter"].Value.ToString();
                     }
                 }
                 powerShell.Dispose();
-                return driveLatter;
+                return driveLetter;
             }
             catch (Exception)
             {
