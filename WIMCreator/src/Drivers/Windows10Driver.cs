@@ -59,10 +59,6 @@ namespace WIMCreator.Drivers
                 powerShell.Dispose();
                 return driveLetter;
             }
-            catch (Exception)
-            {
-                throw;
-            }
             finally
             {
                 _semaphore.Release();
@@ -100,10 +96,6 @@ namespace WIMCreator.Drivers
                 // found.
                 return System.IO.Directory.GetFiles(path, "*.esd", System.IO.SearchOption.AllDirectories);
             }
-            catch (Exception)
-            {
-                throw;
-            }
             finally
             {
                 _semaphore.Release();
@@ -135,10 +127,6 @@ namespace WIMCreator.Drivers
                 }
                 powerShell.Dispose();
                 return images;
-            }
-            catch (Exception)
-            {
-                throw;
             }
             finally
             {
