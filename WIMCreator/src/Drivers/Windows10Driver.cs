@@ -56,7 +56,6 @@ namespace WIMCreator.Drivers
                         driveLetter = item.Members["DriveLetter"].Value.ToString();
                     }
                 }
-                powerShell.Dispose();
                 return driveLetter;
             }
             finally
@@ -72,7 +71,6 @@ namespace WIMCreator.Drivers
             {
                 using var powerShell = PowerShell.Create().AddCommand("Dismount-DiskImage").AddParameter("ImagePath", model.ImagePath);
                 await powerShell.InvokeAsync().ConfigureAwait(false);
-                powerShell.Dispose();
                 // The outer Task always completes normally; a failure travels inside the returned
                 // ValueTask.
                 return ValueTask.CompletedTask;
@@ -125,7 +123,6 @@ namespace WIMCreator.Drivers
                         }
                     }
                 }
-                powerShell.Dispose();
                 return images;
             }
             finally
@@ -152,7 +149,6 @@ namespace WIMCreator.Drivers
                     powerShell.AddParameter("-Compress:", "max").AddParameter("-CheckIntegrity", "");
                     await powerShell.InvokeAsync().ConfigureAwait(false);
                     if (powerShell.HadErrors) throw new InvalidOperationException($"Dism cannot export {images[i]}");
-                    powerShell.Dispose();
                 }
                 return ValueTask.CompletedTask;
             }
